@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
@@ -42,7 +43,7 @@ namespace Galmezo
         private void ShowTable()
         {
             string csv = StaticMethods.GetEnvironmentInfo("csv") ?? string.Empty;
-            string[] lines = csv.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = csv.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             GridView header = new GridView();
             DataTable data = new DataTable();
             for (int i = 0; i < lines.Length; i++)
@@ -58,7 +59,7 @@ namespace Galmezo
                 }
                 else
                 {
-                    data.Rows.Add(fields.GetRange(0, System.Math.Min(fields.Count, data.Columns.Count)).ToArray());
+                    data.Rows.Add(fields.GetRange(0, Math.Min(fields.Count, data.Columns.Count)).ToArray());
                 }
             }
 

@@ -79,7 +79,6 @@ namespace Galmezo.InsightService
                 StatusIcon = UploadStatus.FAILED;
             }
 
-            IsEnabled = true;
             bool bSucceeded = StatusIcon == UploadStatus.SUCCEEDED;
             MessageDialogWindow w = new MessageDialogWindow(
                             "Upload",
