@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security;
 using System.Text;
 using System.Windows;
 using System.Xml;
@@ -644,7 +645,7 @@ namespace Galmezo.Common
             info.AppendLine("<Displays>");
             for (int i = 0; theInfo.screenList != null && i < theInfo.screenList.Length; i++)
             {
-                info.AppendLine(string.Format(@"<Display Name=""{0}"" Primary=""{1}"" Resolution=""{2}"" />", theInfo.screenList[i].Name, theInfo.screenList[i].IsPrimary, string.Format("{0}x{1} ({2}bpp)", theInfo.screenList[i].HorizontalResolution, theInfo.screenList[i].VerticalResolution, theInfo.screenList[i].BitsPerPixel)));
+                info.AppendLine(string.Format(@"<Display Name=""{0}"" Primary=""{1}"" Resolution=""{2}"" />", SecurityElement.Escape(theInfo.screenList[i].Name), theInfo.screenList[i].IsPrimary, string.Format("{0}x{1} ({2}bpp)", theInfo.screenList[i].HorizontalResolution, theInfo.screenList[i].VerticalResolution, theInfo.screenList[i].BitsPerPixel)));
             }
             info.AppendLine("</Displays>");
             info.AppendLine("<NetworkAdapters>");
@@ -652,15 +653,15 @@ namespace Galmezo.Common
             {
                 info.AppendLine("<NetworkAdapter>");
                 info.AppendLine(string.Format("<Type>{0}</Type>", theInfo.networkList[i].Type));
-                info.AppendLine(string.Format("<Name>{0}</Name>", theInfo.networkList[i].Name));
-                info.AppendLine(string.Format("<Description>{0}</Description>", theInfo.networkList[i].Description));
+                info.AppendLine(string.Format("<Name>{0}</Name>", SecurityElement.Escape(theInfo.networkList[i].Name)));
+                info.AppendLine(string.Format("<Description>{0}</Description>", SecurityElement.Escape(theInfo.networkList[i].Description)));
                 info.AppendLine(string.Format("<Speed>{0}</Speed>", theInfo.networkList[i].Speed));
                 info.AppendLine(string.Format("<Status>{0}</Status>", theInfo.networkList[i].Status));
                 info.AppendLine("</NetworkAdapter>");
             }
             info.AppendLine("</NetworkAdapters>");
             info.AppendLine(string.Format("<IEVersion>{0}</IEVersion>", theInfo.ieVersion));
-            info.AppendLine(string.Format("<DefaultBrowser>{0}</DefaultBrowser>", theInfo.defaultBrowser));
+            info.AppendLine(string.Format("<DefaultBrowser>{0}</DefaultBrowser>", SecurityElement.Escape(theInfo.defaultBrowser)));
             // XML always writes all four Flash entries, with "Not Installed" for an empty version.
             // Text and CSV instead collapse two missing versions into one line.
             info.AppendLine(String.Format("<ActivxFlashVersion32bit>{0}</ActivxFlashVersion32bit>", String.IsNullOrEmpty(theInfo.activeXFlash32Version) ? "Not Installed" : theInfo.activeXFlash32Version));

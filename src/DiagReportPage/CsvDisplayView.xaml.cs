@@ -16,8 +16,9 @@ namespace Galmezo.DiagReportPage
         {
             InitializeComponent();
             // The XAML bindings read Header and Data from this window. Both are plain properties
-            // that raise no change notification.
-            this.DataContext = this;
+            // that raise no change notification, and callers set them after construction, so the
+            // bindings get their source only once the window loads.
+            this.Loaded += (sender, e) => this.DataContext = this;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Galmezo.Tests
         private static readonly string[][] mRecordedValues =
         {
             new[] { "HKLM", @"SOFTWARE\Microsoft\Internet Explorer", "svcVersion", "11.0.220" },
-            new[] { "HKCU", @"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\http\UserChoice", "ProgId", "FirefoxURL" },
+            new[] { "HKCU", @"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\http\UserChoice", "ProgId", "R&D.BrowserHTML" },
             new[] { "HKLM", @"SOFTWARE\Macromedia\FlashPlayerActiveX", "Version", "32.0.0.64" },
             new[] { "HKLM", @"SOFTWARE\WOW6432Node\Macromedia\FlashPlayerActiveX", "Version", "32.0.0.32" },
             new[] { "HKLM", @"SOFTWARE\WOW6432Node\Macromedia\FlashPlayerPlugin", "Version", "31.0.0.32" },
@@ -41,7 +41,7 @@ namespace Galmezo.Tests
                 using (new InstalledReceiver("4.5.0.12"))
                 {
                     string text = StaticMethods.GetEnvironmentInfo("text", true);
-                    Assert.Contains("Receiver Version: 4.5.0.12\r\nIE Version: 11.0.220\r\nDefault Browser: FirefoxURL\r\n", text.Replace(Environment.NewLine, "\r\n"));
+                    Assert.Contains("Receiver Version: 4.5.0.12\r\nIE Version: 11.0.220\r\nDefault Browser: R&D.BrowserHTML\r\n", text.Replace(Environment.NewLine, "\r\n"));
                     Assert.Contains("32-bit ActiveX Flash Version: 32.0.0.32", text);
                     Assert.Contains("64-bit ActiveX Flash Version: 32.0.0.64", text);
                     Assert.Contains("32-bit NPAPI Flash Version: 31.0.0.32", text);
@@ -52,6 +52,7 @@ namespace Galmezo.Tests
                     xml.LoadXml(StaticMethods.GetEnvironmentInfo("xml"));
                     XmlElement info = xml.DocumentElement["SystemInfo"];
                     Assert.Equal("4.5.0.12", info["ReceiverVersion"].InnerText);
+                    Assert.Equal("R&D.BrowserHTML", info["DefaultBrowser"].InnerText);
                     Assert.Equal("32.0.0.32", info["ActivxFlashVersion32bit"].InnerText);
                     Assert.Equal("Not Installed", info["NPAPIFlashVersion64bit"].InnerText);
                     Assert.Equal(MemoryMB() + " MB", info["RAM"].InnerText);
