@@ -125,7 +125,7 @@ namespace Galmezo.Common
             {
                 // Unlike the other trace paths, this folder is not created here. If
                 // GalmezoReportDirectory is null, Path.Combine throws.
-                return Path.Combine(GalmezoReportDirectory, @"Cdf");
+                return Path.Combine(GalmezoReportDirectory, GalmezoConstants.CdfDirName);
             }
         }
 
@@ -133,7 +133,7 @@ namespace Galmezo.Common
         {
             get
             {
-                string path = Path.Combine(GalmezoReportDirectory, @"Receiver");
+                string path = Path.Combine(GalmezoReportDirectory, GalmezoConstants.ReceiverDirName);
                 GalmezoUtility.CreateDirectory(path);
                 return path;
             }
@@ -153,7 +153,7 @@ namespace Galmezo.Common
                         // The threshold is 5 * 1024 * 1024 = 5,242,880 bytes. It is checked only
                         // on the first read per process because the path is cached afterwards, so
                         // a log that grows past the limit is rotated on a later start.
-                        if (logSize > 5*1024*1024)
+                        if (logSize > GalmezoConstants.MaxLogFileSize)
                         {
                             // File.Move throws when the target exists, so existing *.old files are
                             // removed first. This removes every *.old file in the temp folder, not
@@ -177,7 +177,7 @@ namespace Galmezo.Common
         {
             get
             {
-                return Path.Combine(AppTempDirectory, "GalmezoConfig.xml");
+                return Path.Combine(AppTempDirectory, GalmezoConstants.SettingXmlFile);
             }
         }
 
@@ -185,7 +185,7 @@ namespace Galmezo.Common
         {
             get
             {
-                return Path.Combine(AppTempDirectory, "CdfCollector.exe");
+                return Path.Combine(AppTempDirectory, GalmezoConstants.CdfCollectorExe);
             }
         }
 
@@ -193,7 +193,7 @@ namespace Galmezo.Common
         {
             get
             {
-                return Path.Combine(AppTempDirectory, "CdfCollector.exe.config");
+                return Path.Combine(AppTempDirectory, GalmezoConstants.CdfCollectorExeConfig);
             }
         }
 
@@ -252,7 +252,7 @@ namespace Galmezo.Common
             {
                 // Not cached and created on every read, so it always follows the current
                 // collection folder.
-                string path = Path.Combine(GalmezoDataCollectionPath, "EventLog");
+                string path = Path.Combine(GalmezoDataCollectionPath, GalmezoConstants.EventLogDirName);
                 GalmezoUtility.CreateDirectory(path);
                 return path;
             }
@@ -264,7 +264,7 @@ namespace Galmezo.Common
             {
                 if (string.IsNullOrEmpty(mSystemDataCollectionPath))
                 {
-                    mSystemDataCollectionPath = Path.Combine(GalmezoDataCollectionPath, "System");
+                    mSystemDataCollectionPath = Path.Combine(GalmezoDataCollectionPath, GalmezoConstants.SystemDataDirName);
                     GalmezoUtility.CreateDirectory(mSystemDataCollectionPath);
                 }
 
@@ -276,7 +276,7 @@ namespace Galmezo.Common
         {
             get
             {
-                string path = Path.Combine(GalmezoDataCollectionPath, "InstallLogs");
+                string path = Path.Combine(GalmezoDataCollectionPath, GalmezoConstants.InstallLogsDirName);
                 GalmezoUtility.CreateDirectory(path);
                 return path;
             }
@@ -342,7 +342,7 @@ namespace Galmezo.Common
                 Assembly asm = Assembly.GetExecutingAssembly();
                 // The bundled resource must exist. With no match the name is null and
                 // GetManifestResourceStream throws.
-                string resourceName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith("GalmezoConfig.xml"));
+                string resourceName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith(GalmezoConstants.SettingXmlFile));
                 using (Stream stream = asm.GetManifestResourceStream(resourceName))
                 {
                     XmlDocument doc = new XmlDocument();
@@ -415,7 +415,7 @@ namespace Galmezo.Common
                 // Resources are read from this assembly, while names and paths come from the entry
                 // assembly.
                 Assembly asm = Assembly.GetExecutingAssembly();
-                string resourceName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith("GalmezoConfig.xml"));
+                string resourceName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith(GalmezoConstants.SettingXmlFile));
                 using (Stream stream = asm.GetManifestResourceStream(resourceName))
                 using (FileStream outputfile = File.Create(configPath))
                 {
@@ -445,10 +445,10 @@ namespace Galmezo.Common
                 }
 
                 Assembly asm = Assembly.GetExecutingAssembly();
-                // EndsWith("CdfCollector.exe") does not match the ".config" resource, so the two
+                // EndsWith(CdfCollectorExe) does not match the ".config" resource, so the two
                 // lookups never pick the same stream.
-                string resourceName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith("CdfCollector.exe"));
-                string resourceConfigName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith("CdfCollector.exe.config"));
+                string resourceName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith(GalmezoConstants.CdfCollectorExe));
+                string resourceConfigName = asm.GetManifestResourceNames().FirstOrDefault(rn => rn.EndsWith(GalmezoConstants.CdfCollectorExeConfig));
                 using (Stream stream = asm.GetManifestResourceStream(resourceName))
                 using (FileStream outputfile = File.Create(cdfCollectorPath))
                 {
