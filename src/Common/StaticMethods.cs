@@ -354,7 +354,7 @@ namespace Galmezo.Common
 
         private static void DeleteTempFiles()
         {
-            foreach (string forldertToDelete in mDeleteUponExitFolders)
+            foreach (string folderToDelete in mDeleteUponExitFolders)
             {
                 // Up to five attempts, with no pause between them. Each failure is logged and
                 // never thrown, so exit continues even when a folder stays locked.
@@ -362,8 +362,8 @@ namespace Galmezo.Common
                 {
                     try
                     {
-                        IncidentLog.AddInfo(MethodInfo.GetCurrentMethod().Name, "Deleting report folder {0}", forldertToDelete);
-                        Directory.Delete(forldertToDelete, true);
+                        IncidentLog.AddInfo(MethodInfo.GetCurrentMethod().Name, "Deleting report folder {0}", folderToDelete);
+                        Directory.Delete(folderToDelete, true);
                         break;
                     }
                     catch(Exception ex)
@@ -821,37 +821,37 @@ namespace Galmezo.Common
             return info.ToString();
         }
 
-        internal static string ConvertToCsv(string strTmp)
+        internal static string ConvertToCsv(string value)
         {
             // Null gives an unquoted empty string. An empty string gives a pair of quotes, since
             // the loop adds nothing and the quotes are still wrapped around it.
-            if (strTmp == null)
+            if (value == null)
                 return string.Empty;
 
-            String str_ret = null;
+            String result = null;
             // Every value ends up wrapped in quotes, so commas and line feeds stay inside the
             // field and only quotes need doubling. A carriage return is dropped unless it is the
             // last character: a\r\nb becomes a\nb, and a "x" becomes a ""x"" inside the outer
             // quotes.
-            for (int index = 0;index < strTmp.Length; ++index)
+            for (int index = 0;index < value.Length; ++index)
             {
-                char ch = strTmp[index];
+                char ch = value[index];
                 if (ch == ',')
-                    str_ret += ch;
+                    result += ch;
                 else if (ch == '"')
-                    str_ret += "\"\"";
+                    result += "\"\"";
                 else if (ch == '\r')
                 {
-                    if (index + 1 == strTmp.Length)
-                        str_ret += ch;
+                    if (index + 1 == value.Length)
+                        result += ch;
                 }
                 else if (ch == '\n')
-                    str_ret += ch;
+                    result += ch;
                 else
-                    str_ret += ch;
+                    result += ch;
             }
-            str_ret = '"' + str_ret + '"';
-            return str_ret;
+            result = '"' + result + '"';
+            return result;
 
         }
 
