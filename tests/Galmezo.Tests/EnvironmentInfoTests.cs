@@ -12,7 +12,7 @@ using Xunit;
 namespace Galmezo.Tests
 {
     /// <summary>
-    /// Jobs 7 and 8: the system information report, and the trace levels by receiver version.
+    /// The system information report, and the trace levels by receiver version.
     /// </summary>
     public class EnvironmentInfoTests
     {

@@ -9,8 +9,8 @@ using Xunit;
 namespace Galmezo.Tests
 {
     /// <summary>
-    /// Jobs 4 and 6: the program's log, and the packing list; with the helpers that the folders and
-    /// the config upgrade rest on.
+    /// The program's log, and the packing list; with the helpers that the folders and the config
+    /// upgrade rest on.
     /// </summary>
     public class LogAndPackingListTests
     {

@@ -7,8 +7,7 @@ using Xunit;
 namespace Galmezo.Tests
 {
     /// <summary>
-    /// Jobs 1, 2 and 5: the start and stop, the settings kept between runs, and the extracted
-    /// collector.
+    /// The start and stop, the settings kept between runs, and the extracted collector.
     /// </summary>
     public class StartStopTests
     {
